@@ -1,0 +1,121 @@
+namespace FinalTermProject.Models
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Data.Entity;
+    using System.Data.Entity.Infrastructure;
+    using System.Data.Entity.Validation;
+    using System.Linq;
+
+    public partial class UserVideoEntities : DbContext
+    {
+        public UserVideoEntities()
+            : base("name=UserVideoEntities")
+        {
+        }
+        public override int SaveChanges()
+        {
+            try
+            {
+                return base.SaveChanges();
+            }
+            catch (DbEntityValidationException exception)
+            {
+                var stack_Trace = exception.StackTrace;
+                var Entity_Validation = string.Join("; ", new[] { stack_Trace });
+                var Exception_message = exception.Message + " The validation errors are: " + Entity_Validation;
+                throw new DbEntityValidationException(Exception_message, exception.EntityValidationErrors);
+            }
+        }
+        protected override void OnModelCreating(DbModelBuilder modelBuilder)
+        {
+            throw new UnintentionalCodeFirstException();
+        }
+
+        public DbSet<User> Users { get; set; }
+        public DbSet<Video> Videos { get; set; }
+    }
+
+    public class User_Task : IUser
+    {
+        private UserVideoEntities cx = new UserVideoEntities();
+        public void Save(User u)
+        {
+            cx.Users.Add(u);
+            cx.SaveChanges();
+        }
+
+        public bool Check(string name)
+        {
+            var information = from m in cx.Users
+                              select m.Name;
+            bool same = false;
+            foreach (var p in information)
+            {
+                if (name.Equals(p))
+                    same = true;
+            }
+            return same;
+        }
+
+        public void change_password(string name, string password)
+        {
+            int Id = getId(name);
+            var found = cx.Users.Find(Id);
+            found.Password = password;
+            cx.SaveChanges();
+        }
+        public bool Check_Validity(string name, string password)
+        {
+            var information = from u in cx.Users
+
+                              select new
+                              {
+                                  Name = u.Name,
+                                  Password = u.Password
+                              };
+            foreach (var x in information)
+            {
+                if (x.Name.Equals(name) && x.Password.Equals(password))
+                    return true;
+            }
+            return false;
+        }
+
+        public int getId(string name)
+        {
+            var row = cx.Users.First(m => m.Name.Equals(name));
+            return row.UId;
+        }
+
+        public void Save_Video(string path, string name, int id)
+        {
+            Video video = new Video();
+            video.Path = path;
+            video.UId = id;
+            video.Name = name;
+            cx.Videos.Add(video);
+            cx.SaveChanges();
+        }
+
+        public List<Video> getList()
+        {
+            return cx.Videos.ToList();
+        }
+
+        public List<Video> getList1(string name)
+        {
+            var information = cx.Videos.Where(m => m.Name.StartsWith(name));
+            var information2 = from p in information
+                                select p;
+
+            List<Video> result = new List<Video>();
+            foreach(var x in information2)
+            {
+                result.Add(x);
+            }
+            return result;
+        }
+    }
+
+}
