@@ -20,7 +20,7 @@ namespace FinalTermProject.Controllers
 
         public JsonResult GetNames()
         {
-            bool same_name = user_obj.Check(Request["name"]);
+            bool same_name = user_obj.Check(Request["name"].ToUpper());
             return Json(same_name, JsonRequestBehavior.AllowGet);
         }
 

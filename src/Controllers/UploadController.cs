@@ -30,7 +30,7 @@ namespace FinalTermProject.Controllers
                 var fileName = "Videos\\" + Request.Files[i].FileName;
                 int Id = (int)Session["Id"];
                 user_obj.Save_Video(fileName, file.FileName, Id);
-                file.SaveAs(Server.MapPath("~\\Videos\\" + file.FileName));
+                file.SaveAs(Server.MapPath("~/Videos/" + file.FileName));
             }
             return View("Upload");
         }

@@ -33,6 +33,7 @@ namespace FinalTermProject.Models
                         length -= bytesRead;
                     }
                 }
+                outputStream.Close();
             }
             catch(HttpException)
             {

@@ -1,0 +1,1 @@
+<%@ Application Inherits="FinalTermProject.MvcApplication" Language="C#" %>
