@@ -1,6 +1,6 @@
-// Stand-in for Ninject and Ninject.Web.Common (not served by any package registry here): a kernel of
-// bindings that builds the types asked of it through their constructors, and the Bootstrapper that
-// makes its kernel the resolver of MVC's controllers.
+// Stand-in for Ninject and Ninject.Web.Common (not served by any registry here): a kernel that builds
+// what is asked of it from its bindings or through the widest constructor, and a Bootstrapper that
+// makes that kernel the resolver of MVC's controllers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,75 +9,57 @@ using System.Web.Mvc;
 
 namespace Ninject
 {
-    public interface IContext
-    {
-        IKernel Kernel { get; }
-    }
-
     public interface IKernel : IDisposable
     {
         Binding<T> Bind<T>();
-        void Add(Type service, Func<IContext, object> provider);
-        IEnumerable<object> GetAll(Type service);
         object TryGet(Type service);
+        IEnumerable<object> GetAll(Type service);
     }
 
     public class Binding<T>
     {
-        private readonly IKernel kernel;
-        public Binding(IKernel kernel)
-        {
-            this.kernel = kernel;
-        }
+        public List<Func<IKernel, object>> providers;
 
         public void To<TImplementation>() where TImplementation : T
         {
-            kernel.Add(typeof(T), ctx => ctx.Kernel.TryGet(typeof(TImplementation)));
+            providers.Add(kernel => kernel.TryGet(typeof(TImplementation)));
         }
 
-        public void ToMethod(Func<IContext, T> method)
+        public void ToMethod(Func<IKernel, T> method)
         {
-            kernel.Add(typeof(T), ctx => method(ctx));
+            providers.Add(kernel => method(kernel));
         }
     }
 
-    public class StandardKernel : IKernel, IContext
+    public class StandardKernel : IKernel
     {
-        private readonly Dictionary<Type, List<Func<IContext, object>>> bindings = new Dictionary<Type, List<Func<IContext, object>>>();
-
-        public IKernel Kernel { get { return this; } }
+        private readonly Dictionary<Type, List<Func<IKernel, object>>> bindings = new Dictionary<Type, List<Func<IKernel, object>>>();
 
         public Binding<T> Bind<T>()
         {
-            return new Binding<T>(this);
+            return new Binding<T> { providers = Providers(typeof(T)) };
         }
 
-        public void Add(Type service, Func<IContext, object> provider)
+        public List<Func<IKernel, object>> Providers(Type service)
         {
             if (!bindings.ContainsKey(service))
-                bindings[service] = new List<Func<IContext, object>>();
-            bindings[service].Add(provider);
+                bindings[service] = new List<Func<IKernel, object>>();
+            return bindings[service];
         }
 
-        public IEnumerable<object> GetAll(Type service)
-        {
-            List<Func<IContext, object>> providers;
-            if (!bindings.TryGetValue(service, out providers))
-                return Enumerable.Empty<object>();
-            return providers.Select(provider => provider(this)).ToList();
-        }
-
-        // Bound types come from their bindings; other concrete types are built through their widest constructor.
         public object TryGet(Type service)
         {
             if (bindings.ContainsKey(service))
                 return GetAll(service).First();
-            if (service.IsAbstract || service.IsInterface || service.ContainsGenericParameters)
-                return null;
             var constructor = service.GetConstructors().OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
-            if (constructor == null)
+            if (service.IsAbstract || constructor == null)
                 return null;
             return constructor.Invoke(constructor.GetParameters().Select(p => TryGet(p.ParameterType)).ToArray());
+        }
+
+        public IEnumerable<object> GetAll(Type service)
+        {
+            return bindings.ContainsKey(service) ? bindings[service].Select(provider => provider(this)).ToList() : new List<object>();
         }
 
         public void Dispose()
@@ -107,25 +89,26 @@ namespace Ninject.Web.Common
         }
     }
 
-    // Initializes the IHttpModules bound in the kernel for each application instance.
+    // Starts the IHttpModules bound in the kernel for each application instance.
     public class NinjectHttpModule : IHttpModule
     {
-        private List<IHttpModule> modules = new List<IHttpModule>();
-
         public void Init(HttpApplication context)
         {
-            modules = new Bootstrapper().Kernel.GetAll(typeof(IHttpModule)).Cast<IHttpModule>().ToList();
-            modules.ForEach(module => module.Init(context));
+            foreach (IHttpModule module in new Bootstrapper().Kernel.GetAll(typeof(IHttpModule)))
+                module.Init(context);
         }
 
         public void Dispose()
         {
-            modules.ForEach(module => module.Dispose());
         }
     }
 
-    // No binding here is scoped to a request or an application, so these two have nothing to release.
-    public class OnePerRequestHttpModule : IHttpModule
+    // No binding here is scoped to a request, so these have nothing to do.
+    public class OnePerRequestHttpModule : HttpApplicationInitializationHttpModule
+    {
+    }
+
+    public class HttpApplicationInitializationHttpModule : IHttpModule
     {
         public void Init(HttpApplication context)
         {
@@ -134,9 +117,5 @@ namespace Ninject.Web.Common
         public void Dispose()
         {
         }
-    }
-
-    public class HttpApplicationInitializationHttpModule : OnePerRequestHttpModule
-    {
     }
 }

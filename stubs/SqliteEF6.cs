@@ -1,6 +1,6 @@
-// Stand-in for an Entity Framework 6 provider for SQLite (none that runs here is served): it runs
-// EF's command trees on Mono's Mono.Data.Sqlite, writing SQL for just the kinds of expression that
-// this site's queries, inserts and updates make.
+// Stand-in for an Entity Framework 6 provider for SQLite (none that runs here is served): runs EF's
+// command trees on Mono.Data.Sqlite, with SQL for just the expressions that this site's queries,
+// inserts and updates make.
 using System;
 using System.Data.Common;
 using System.Data.Entity.Core.Common;
@@ -28,27 +28,21 @@ namespace Mono.Data.Sqlite.EF6
 
         protected override DbCommandDefinition CreateDbCommandDefinition(DbProviderManifest providerManifest, DbCommandTree commandTree)
         {
-            var command = DbProviderFactories.GetFactory("Mono.Data.Sqlite").CreateCommand();
-            foreach (var name in commandTree.Parameters.Select(p => p.Key))
-            {
-                var parameter = command.CreateParameter();
-                parameter.ParameterName = name;
-                command.Parameters.Add(parameter);
-            }
-            command.CommandText = new SqlWriter(command).Write(commandTree);
-            return CreateCommandDefinition(command);
+            var writer = new SqlWriter { command = DbProviderFactories.GetFactory("Mono.Data.Sqlite").CreateCommand() };
+            foreach (var parameter in commandTree.Parameters)
+                writer.Parameter(parameter.Key, null);
+            writer.command.CommandText = writer.Write(commandTree);
+            return CreateCommandDefinition(writer.command);
         }
     }
 
     public class SqliteProviderManifest : DbXmlEnabledProviderManifest
     {
-        private const string Types = @"<ProviderManifest Namespace=""SQLite"" xmlns=""http://schemas.microsoft.com/ado/2006/04/edm/providermanifest""><Types>
-<Type Name=""int"" PrimitiveTypeKind=""Int32"" />
-<Type Name=""text"" PrimitiveTypeKind=""String""><FacetDescriptions><MaxLength Constant=""true"" DefaultValue=""2147483647"" />
-<Unicode Constant=""true"" DefaultValue=""true"" /><FixedLength Constant=""true"" DefaultValue=""false"" /></FacetDescriptions></Type>
-</Types></ProviderManifest>";
-
-        public SqliteProviderManifest() : base(XmlReader.Create(new StringReader(Types)))
+        public SqliteProviderManifest() : base(XmlReader.Create(new StringReader(@"
+<ProviderManifest Namespace=""SQLite"" xmlns=""http://schemas.microsoft.com/ado/2006/04/edm/providermanifest""><Types>
+<Type Name=""int"" PrimitiveTypeKind=""Int32"" /><Type Name=""text"" PrimitiveTypeKind=""String""><FacetDescriptions>
+<MaxLength Constant=""true"" DefaultValue=""2147483647"" /><Unicode Constant=""true"" DefaultValue=""true"" />
+<FixedLength Constant=""true"" DefaultValue=""false"" /></FacetDescriptions></Type></Types></ProviderManifest>")))
         {
         }
 
@@ -59,66 +53,59 @@ namespace Mono.Data.Sqlite.EF6
 
         public override TypeUsage GetEdmType(TypeUsage storeType)
         {
-            var kind = ((PrimitiveType)storeType.EdmType).PrimitiveTypeKind;
-            return TypeUsage.CreateDefaultTypeUsage(PrimitiveType.GetEdmPrimitiveType(kind));
+            return TypeUsage.CreateDefaultTypeUsage(PrimitiveType.GetEdmPrimitiveType(((PrimitiveType)storeType.EdmType).PrimitiveTypeKind));
         }
 
         public override TypeUsage GetStoreType(TypeUsage edmType)
         {
-            var kind = ((PrimitiveType)edmType.EdmType).PrimitiveTypeKind;
-            return TypeUsage.CreateDefaultTypeUsage(GetStoreTypes().First(t => t.PrimitiveTypeKind == kind));
+            throw new NotSupportedException();
         }
     }
 
-    // Writes a tree as SQL, each relational expression as a nested SELECT; constants become parameters.
+    // Writes each relational expression as a nested SELECT, and each constant as a parameter.
     public class SqlWriter
     {
-        private readonly DbCommand command;
+        public DbCommand command;
         private bool bare_columns;
 
-        public SqlWriter(DbCommand command)
+        public string Parameter(string name, object value)
         {
-            this.command = command;
+            var parameter = command.CreateParameter();
+            parameter.ParameterName = name;
+            parameter.Value = value;
+            command.Parameters.Add(parameter);
+            return "@" + name;
         }
 
         public string Write(DbCommandTree tree)
         {
-            var query = tree as DbQueryCommandTree;
-            if (query != null)
-                return Sql(query.Query);
+            if (tree is DbQueryCommandTree)
+                return Sql(((DbQueryCommandTree)tree).Query);
             bare_columns = true;
+            var modification = (DbModificationCommandTree)tree;
+            var target = Sql(modification.Target.Expression);
             var insert = tree as DbInsertCommandTree;
             if (insert != null)
             {
                 var clauses = insert.SetClauses.Cast<DbSetClause>().ToList();
-                return "INSERT INTO " + Sql(insert.Target.Expression) + " (" + string.Join(", ", clauses.Select(c => Sql(c.Property)))
-                    + ") VALUES (" + string.Join(", ", clauses.Select(c => Sql(c.Value))) + ")" + Returning(insert.Returning);
+                return "INSERT INTO " + target + " (" + string.Join(", ", clauses.Select(c => Sql(c.Property))) + ") VALUES ("
+                    + string.Join(", ", clauses.Select(c => Sql(c.Value))) + ") RETURNING " + Columns((DbNewInstanceExpression)insert.Returning);
             }
             var update = (DbUpdateCommandTree)tree;
-            return "UPDATE " + Sql(update.Target.Expression) + " SET " + string.Join(", ", update.SetClauses.Cast<DbSetClause>().Select(c => Sql(c.Property) + " = " + Sql(c.Value)))
-                + " WHERE " + Sql(update.Predicate) + Returning(update.Returning);
-        }
-
-        private string Returning(DbExpression returning)
-        {
-            return returning == null ? "" : " RETURNING " + Columns((DbNewInstanceExpression)returning);
+            return "UPDATE " + target + " SET " + string.Join(", ", update.SetClauses.Cast<DbSetClause>().Select(c => Sql(c.Property) + " = " + Sql(c.Value)))
+                + " WHERE " + Sql(update.Predicate);
         }
 
         private string Columns(DbNewInstanceExpression row)
         {
-            var names = ((RowType)row.ResultType.EdmType).Properties.Select(p => Quote(p.Name)).ToList();
-            return string.Join(", ", row.Arguments.Select((argument, i) => Sql(argument) + " AS " + names[i]));
+            var names = ((RowType)row.ResultType.EdmType).Properties;
+            return string.Join(", ", row.Arguments.Select((argument, i) => Sql(argument) + " AS \"" + names[i].Name + "\""));
         }
 
         private string From(DbExpressionBinding input)
         {
             var source = Sql(input.Expression);
-            return (input.Expression is DbScanExpression ? source : "(" + source + ")") + " AS " + Quote(input.VariableName);
-        }
-
-        private static string Quote(string name)
-        {
-            return "\"" + name.Replace("\"", "\"\"") + "\"";
+            return (input.Expression is DbScanExpression ? source : "(" + source + ")") + " AS \"" + input.VariableName + "\"";
         }
 
         private string Sql(DbExpression e)
@@ -126,8 +113,7 @@ namespace Mono.Data.Sqlite.EF6
             switch (e.ExpressionKind)
             {
                 case DbExpressionKind.Scan:
-                    var set = ((DbScanExpression)e).Target;
-                    return Quote(set.Table ?? set.Name);
+                    return "\"" + ((DbScanExpression)e).Target.Name + "\"";
                 case DbExpressionKind.Filter:
                     var filter = (DbFilterExpression)e;
                     return "SELECT * FROM " + From(filter.Input) + " WHERE " + Sql(filter.Predicate);
@@ -135,21 +121,16 @@ namespace Mono.Data.Sqlite.EF6
                     var project = (DbProjectExpression)e;
                     return "SELECT " + Columns((DbNewInstanceExpression)project.Projection) + " FROM " + From(project.Input);
                 case DbExpressionKind.Limit:
-                    var limit = (DbLimitExpression)e;
-                    return "SELECT * FROM (" + Sql(limit.Argument) + ") LIMIT " + Sql(limit.Limit);
+                    return "SELECT * FROM (" + Sql(((DbLimitExpression)e).Argument) + ") LIMIT " + Sql(((DbLimitExpression)e).Limit);
                 case DbExpressionKind.Property:
                     var property = (DbPropertyExpression)e;
-                    return (bare_columns ? "" : Sql(property.Instance) + ".") + Quote(property.Property.Name);
+                    return (bare_columns ? "" : Sql(property.Instance) + ".") + "\"" + property.Property.Name + "\"";
                 case DbExpressionKind.VariableReference:
-                    return Quote(((DbVariableReferenceExpression)e).VariableName);
+                    return "\"" + ((DbVariableReferenceExpression)e).VariableName + "\"";
                 case DbExpressionKind.ParameterReference:
                     return "@" + ((DbParameterReferenceExpression)e).ParameterName;
                 case DbExpressionKind.Constant:
-                    var constant = command.CreateParameter();
-                    constant.ParameterName = "constant" + command.Parameters.Count;
-                    constant.Value = ((DbConstantExpression)e).Value;
-                    command.Parameters.Add(constant);
-                    return "@" + constant.ParameterName;
+                    return Parameter("constant" + command.Parameters.Count, ((DbConstantExpression)e).Value);
                 case DbExpressionKind.Null:
                     return "NULL";
                 case DbExpressionKind.IsNull:
@@ -157,9 +138,8 @@ namespace Mono.Data.Sqlite.EF6
                 case DbExpressionKind.Equals:
                 case DbExpressionKind.And:
                 case DbExpressionKind.Or:
-                    var binary = (DbBinaryExpression)e;
-                    var op = e.ExpressionKind == DbExpressionKind.Equals ? "=" : e.ExpressionKind.ToString().ToUpper();
-                    return "(" + Sql(binary.Left) + " " + op + " " + Sql(binary.Right) + ")";
+                    var op = e.ExpressionKind == DbExpressionKind.Equals ? " = " : " " + e.ExpressionKind.ToString().ToUpper() + " ";
+                    return "(" + Sql(((DbBinaryExpression)e).Left) + op + Sql(((DbBinaryExpression)e).Right) + ")";
                 case DbExpressionKind.Function:
                     var function = (DbFunctionExpression)e;
                     if (function.Function.Name == "IndexOf")

@@ -1,6 +1,6 @@
-// Stand-in for WebActivatorEx (not served by any package registry here): the host calls Run before
-// the application starts; Run calls the assembly's start methods and, when the application's domain
-// unloads, its shutdown methods.
+// Stand-in for WebActivatorEx (not served by any registry here): the host calls Run before the
+// application starts; Run calls this assembly's start methods now and its shutdown methods when
+// the application's domain unloads.
 using System;
 using System.Reflection;
 
@@ -11,15 +11,14 @@ namespace WebActivatorEx
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     public class PreApplicationStartMethodAttribute : Attribute
     {
+        public readonly MethodInfo Method;
+
         public PreApplicationStartMethodAttribute(Type type, string methodName)
         {
-            Method = type.GetMethod(methodName, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            Method = type.GetMethod(methodName);
         }
-
-        public MethodInfo Method { get; private set; }
     }
 
-    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     public class ApplicationShutdownMethodAttribute : PreApplicationStartMethodAttribute
     {
         public ApplicationShutdownMethodAttribute(Type type, string methodName) : base(type, methodName)
@@ -31,17 +30,12 @@ namespace WebActivatorEx
     {
         public static void Run()
         {
-            var assembly = typeof(ActivationManager).Assembly;
-            foreach (var attribute in assembly.GetCustomAttributes<PreApplicationStartMethodAttribute>())
+            foreach (var attribute in typeof(ActivationManager).Assembly.GetCustomAttributes<PreApplicationStartMethodAttribute>())
             {
                 if (attribute is ApplicationShutdownMethodAttribute)
-                {
                     AppDomain.CurrentDomain.DomainUnload += (sender, e) => attribute.Method.Invoke(null, null);
-                }
                 else
-                {
                     attribute.Method.Invoke(null, null);
-                }
             }
         }
     }

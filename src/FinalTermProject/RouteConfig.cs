@@ -7,12 +7,7 @@ namespace FinalTermProject
     {
         public static void RegisterRoutes(RouteCollection routes)
         {
-            routes.MapRoute("Default", "{controller}/{action}/{id}", new
-            {
-                controller = "Video",
-                action = "Index2",
-                id = UrlParameter.Optional
-            });
+            routes.MapRoute("Default", "{controller}/{action}/{id}", new { controller = "Video", action = "Index2", id = UrlParameter.Optional });
         }
     }
 }
