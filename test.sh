@@ -23,7 +23,7 @@ head -c 5000000 /dev/urandom > "$site/clip.mp4"
 check "upload" "$(page /Upload/save -F "files=@$site/clip.mp4")" 'action="/Upload/save"'
 curl -s --max-time 30 -D "$site/headers" -o "$site/back.mp4" $B/api/VideoPlay/mp4/clip && cmp -s "$site/clip.mp4" "$site/back.mp4"
 check "stream ends with the same bytes and type" "$? $(cat "$site/headers")" $'^0 .*Content-Type: video/mp4\r'
-check "video list" "$(page /)" 'href="/Video/Index\?Name=clip.mp4".*href="/Profile/Index"|href="/Profile/Index".*href="/Video/Index\?Name=clip.mp4"'
+check "video list" "$(page /)" 'href="/Profile/Index".*href="/Video/Index\?Name=clip.mp4"'
 check "search suggestions" "$(page '/Video/search?value=cl') $(page '/Video/search?value=zz')" '^\["clip"\] \[\]$'
 check "search" "$(page '/Video/Search_Video?video_name=cl')" 'href="/Video/Index\?Name=clip.mp4"'
 check "watch" "$(page '/Video/Index?Name=clip.mp4')" 'src="/api/VideoPlay/mp4/clip"'
