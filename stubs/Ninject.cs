@@ -50,7 +50,7 @@ namespace Ninject
         public object TryGet(Type service)
         {
             if (bindings.ContainsKey(service))
-                return GetAll(service).First();
+                return bindings[service][0](this);
             var constructor = service.GetConstructors().OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
             if (service.IsAbstract || constructor == null)
                 return null;
