@@ -39,6 +39,10 @@ namespace FinalTermProject.Controllers
             {
                 string Value = Request["Password"];
                 string Name = (string)Session["Name"];
+                if(string.IsNullOrEmpty(Value) || !user_obj.Check_Validity(Name, Request["Old_Password"]))
+                {
+                    return Json("Your PassWord is Invalid", JsonRequestBehavior.AllowGet);
+                }
                 user_obj.change_password(Name, Value);
                 return RedirectToAction("Index");
             }

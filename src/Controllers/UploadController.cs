@@ -1,4 +1,5 @@
 using FinalTermProject.Models;
+using System.IO;
 using System.Web;
 using System.Web.Mvc;
 
@@ -27,10 +28,11 @@ namespace FinalTermProject.Controllers
             for(int i=0 ; i<Request.Files.Count ; i++)
             {
                 var file = Request.Files[i];
-                var fileName = "Videos\\" + Request.Files[i].FileName;
+                var name = Path.GetFileName(file.FileName);
+                var fileName = "Videos\\" + name;
                 int Id = (int)Session["Id"];
-                user_obj.Save_Video(fileName, file.FileName, Id);
-                file.SaveAs(Server.MapPath("~/Videos/" + file.FileName));
+                user_obj.Save_Video(fileName, name, Id);
+                file.SaveAs(Server.MapPath("~/Videos/" + name));
             }
             return View("Upload");
         }

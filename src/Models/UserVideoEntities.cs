@@ -6,6 +6,7 @@ namespace FinalTermProject.Models
     using System.Data.Entity.Infrastructure;
     using System.Data.Entity.Validation;
     using System.Linq;
+    using System.Security.Cryptography;
 
     public partial class UserVideoEntities : DbContext
     {
@@ -41,6 +42,7 @@ namespace FinalTermProject.Models
         private UserVideoEntities cx = new UserVideoEntities();
         public void Save(User u)
         {
+            u.Password = Hash(u.Password, Guid.NewGuid().ToByteArray());
             cx.Users.Add(u);
             cx.SaveChanges();
         }
@@ -62,7 +64,7 @@ namespace FinalTermProject.Models
         {
             int Id = getId(name);
             var found = cx.Users.Find(Id);
-            found.Password = password;
+            found.Password = Hash(password, Guid.NewGuid().ToByteArray());
             cx.SaveChanges();
         }
         public bool Check_Validity(string name, string password)
@@ -76,10 +78,18 @@ namespace FinalTermProject.Models
                               };
             foreach (var x in information)
             {
-                if (x.Name.Equals(name) && x.Password.Equals(password))
+                if (x.Name.Equals(name) && x.Password.Equals(Hash(password, Convert.FromBase64String(x.Password))))
                     return true;
             }
             return false;
+        }
+
+        // salted PBKDF2: the first 16 bytes of salt, then the key, in base64
+        private static string Hash(string password, byte[] salt)
+        {
+            salt = salt.Take(16).ToArray();
+            var key = new Rfc2898DeriveBytes(password, salt, 10000).GetBytes(32);
+            return Convert.ToBase64String(salt.Concat(key).ToArray());
         }
 
         public int getId(string name)

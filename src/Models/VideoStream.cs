@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Threading.Tasks;
 using System.Web;
 
 namespace FinalTermProject.Models
@@ -12,10 +13,10 @@ namespace FinalTermProject.Models
 
         public VideoStream(string fileName, string ext)
         {
-            _filename = HttpContext.Current.Server.MapPath("~/Videos/" + fileName + "."+ext);
+            _filename = HttpContext.Current.Server.MapPath("~/Videos/" + Path.GetFileName(fileName + "."+ext));
         }
 
-        public async void WriteToStream(Stream outputStream, HttpContent content, TransportContext context)
+        public async Task WriteToStream(Stream outputStream, HttpContent content, TransportContext context)
         {
             try
             {
@@ -33,11 +34,14 @@ namespace FinalTermProject.Models
                         length -= bytesRead;
                     }
                 }
-                outputStream.Close();
             }
             catch(HttpException)
             {
                 return;
+            }
+            finally
+            {
+                outputStream.Close();
             }
         }
     }
