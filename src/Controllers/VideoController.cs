@@ -19,7 +19,7 @@ namespace FinalTermProject.Controllers
         {
             string name = Request["Name"];
             string[] Splited_Name = name.Split('.');
-            ViewBag.x = Splited_Name[0];
+            ViewBag.Video_Name = Splited_Name[0];
             return View(user.getList());
         }
 
@@ -46,7 +46,7 @@ namespace FinalTermProject.Controllers
         {
             string name = Request["video_name"];
 
-            return View(user.getList1(name));
+            return View(user.getListByName(name));
         }
 
         public ActionResult Logout()

@@ -10,7 +10,7 @@ namespace FinalTermProject.Models
         void Save_Video(string path , string name,int id);
         List<Video> getList();
 
-        List<Video> getList1(string name);
+        List<Video> getListByName(string name);
         void change_password(string name, string password);
         int getId(string name);
     }

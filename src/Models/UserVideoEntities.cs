@@ -113,7 +113,7 @@ namespace FinalTermProject.Models
             return cx.Videos.ToList();
         }
 
-        public List<Video> getList1(string name)
+        public List<Video> getListByName(string name)
         {
             var information = cx.Videos.Where(m => m.Name.StartsWith(name));
             var information2 = from p in information
