@@ -22,9 +22,7 @@ namespace FinalTermProject.Models
             }
             catch (DbEntityValidationException exception)
             {
-                var stack_Trace = exception.StackTrace;
-                var Entity_Validation = string.Join("; ", new[] { stack_Trace });
-                var Exception_message = exception.Message + " The validation errors are: " + Entity_Validation;
+                var Exception_message = exception.Message + " The validation errors are: " + exception.StackTrace;
                 throw new DbEntityValidationException(Exception_message, exception.EntityValidationErrors);
             }
         }
@@ -73,8 +71,8 @@ namespace FinalTermProject.Models
 
                               select new
                               {
-                                  Name = u.Name,
-                                  Password = u.Password
+                                  u.Name,
+                                  u.Password
                               };
             foreach (var x in information)
             {
@@ -116,11 +114,9 @@ namespace FinalTermProject.Models
         public List<Video> getListByName(string name)
         {
             var information = cx.Videos.Where(m => m.Name.StartsWith(name));
-            var information2 = from p in information
-                                select p;
 
             List<Video> result = new List<Video>();
-            foreach(var x in information2)
+            foreach(var x in information)
             {
                 result.Add(x);
             }
