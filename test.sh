@@ -1,5 +1,5 @@
 #!/bin/bash
-# Builds the site, serves a copy of it from a fresh database on 127.0.0.1:8090, and checks each job with curl.
+# Builds the site, serves a copy of it from a fresh database on 127.0.0.1:8090, and checks each page with curl.
 cd "$(dirname "$0")" && dotnet build src || exit 1
 site=$(mktemp -d) B=http://127.0.0.1:8090 passed=0 failed=0
 cp -r src/bin src/Views src/App_Data src/Global.asax src/Web.config "$site" && rm -f "$site"/App_Data/*.db
